@@ -1,0 +1,17 @@
+// Stand-in for Midas.IAppServer, the interop interface of the MIDAS type library that the
+// Delphi client calls through. That type library can't be had here; this plain interface holds
+// exactly the seven AS_ members that KNmPrvec implements, so the library builds and a caller
+// can reach them through the interface.
+namespace Midas
+{
+    public interface IAppServer
+    {
+        object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData);
+        object AS_GetRecords(string ProviderName, int Count, out int RecsOut, int Options, string CommandText, ref object Params, ref object OwnerData);
+        object AS_DataRequest(string ProviderName, object Data);
+        object AS_GetProviderNames();
+        object AS_GetParams(string ProviderName, ref object OwnerData);
+        object AS_RowRequest(string ProviderName, object Row, int RequestType, ref object OwnerData);
+        void AS_Execute(string ProviderName, string CommandText, ref object Params, ref object OwnerData);
+    }
+}
