@@ -15,7 +15,7 @@ namespace Tests
     /// </summary>
     public class KNmPrvecTests : IDisposable
     {
-        readonly string port;
+        readonly int port;
         ServiceHost host;
         readonly KNmPrvec prvec = new KNmPrvec();
 
@@ -23,10 +23,10 @@ namespace Tests
         {
             TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
-            port = ((IPEndPoint)listener.LocalEndpoint).Port.ToString();
+            port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
-            host = RemoteService.Open(int.Parse(port));
-            prvec.Set_Appserver("localhost", port);
+            host = RemoteService.Open(port);
+            prvec.Set_Appserver("localhost", port.ToString());
         }
 
         public void Dispose()
@@ -59,7 +59,7 @@ namespace Tests
         void RestartServer()
         {
             host.Abort();
-            host = RemoteService.Open(int.Parse(port));
+            host = RemoteService.Open(port);
         }
 
         [Fact]
