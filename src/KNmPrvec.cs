@@ -19,7 +19,7 @@ namespace KNmPrvecBD
     {
         /// <summary>
         /// Session-mode channel created by Set_Appserver and replaced on every reconnect.
-        /// InicializaServer replaces it without closing the old one.
+        /// Set_Appserver aborts the old one.
         /// </summary>
         private IRemoteService com;
 
@@ -45,7 +45,8 @@ namespace KNmPrvecBD
 
         /// <summary>
         /// Returns DBNull.Value instead of null so COM callers always receive a variant they can
-        /// test. On a dropped connection or a timeout it reconnects and retries once.
+        /// test. On a dropped connection it reconnects and retries once; on a timeout it reconnects
+        /// and reports the timeout.
         /// </summary>
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
@@ -81,15 +82,9 @@ namespace KNmPrvecBD
             }
             catch (System.TimeoutException exc)
             {
+                // The server may have applied Delta before the timeout, so it is not sent again.
                 this.InicializaServer();
-                object obj = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-
-                if (obj == null)
-                {
-                    return DBNull.Value;
-                }
-
-                return obj;
+                throw new COMException(exc.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -332,14 +327,18 @@ namespace KNmPrvecBD
         {
             g_valueA = valueA;
             g_valueB = valueB;
-            // The new channel replaces com without closing the previous one.
+            // The previous channel is aborted, since after a dropped session Close would throw.
+            if (com != null)
+            {
+                ((System.ServiceModel.IClientChannel)com).Abort();
+            }
             com = new ServiceWrapper<IRemoteService>(valueA, valueB).Channel;
         }
 
         /// <summary>
         /// Saves p_data_in before the call so a later reconnect can replay it, even if this login
-        /// fails. Connection and timeout failures return 0 with the message in p_txtError and
-        /// p_data_out set to 0, not an array.
+        /// fails. Connection and timeout failures return 1, like a refused login, with the message
+        /// in p_txtError and p_data_out set to null.
         /// </summary>
         public int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError)
         {
@@ -355,14 +354,14 @@ namespace KNmPrvecBD
                 throw new COMException(ex.Message);
             }
             catch (System.ServiceModel.CommunicationException ex) {
-                p_data_out = 0;
+                p_data_out = null;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (System.TimeoutException exc) {
-                p_data_out = 0;
+                p_data_out = null;
                 p_txtError = exc.Message;
-                return 0;
+                return 1;
             }
             catch (Exception ex) {
                 throw new COMException(ex.Message);
@@ -567,12 +566,9 @@ namespace KNmPrvecBD
             }
             catch (System.TimeoutException exc)
             {
+                // The server may have run the statement before the timeout, so it is not sent again.
                 this.InicializaServer();
-                Object[] objaux3 = (Object[])pDataIN;
-                Object[] objout3;
-                int intaux3 = com.EjecutarSQL(objaux3, out objout3, out pStError);
-                pDataOUT = objout3;
-                return intaux3;
+                throw new COMException(exc.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {
@@ -581,8 +577,8 @@ namespace KNmPrvecBD
         }
 
         /// <summary>
-        /// A faulted channel must be aborted, because Close on a faulted channel throws. Only the
-        /// current channel is released, not any replaced earlier by a reconnect.
+        /// A faulted channel must be aborted, because Close on a faulted channel throws. Channels
+        /// replaced earlier by a reconnect were already aborted by Set_Appserver.
         /// </summary>
         public void Dispose()
         {

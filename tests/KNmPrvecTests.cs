@@ -79,6 +79,9 @@ namespace Tests
             Assert.Equal(new object[] { "ana" }, dataOut);
             Assert.Equal(1, prvec.ProgramLogin(new object[] { "" }, out dataOut, out error));
             Assert.Equal("Usuario no indicado", error);
+            host.Abort();
+            Assert.Equal(1, prvec.ProgramLogin(new object[] { "ana" }, out dataOut, out error));
+            Assert.Null(dataOut);
         }
 
         [Fact]
@@ -111,6 +114,9 @@ namespace Tests
             object parameters = null;
             appServer.AS_Execute("Writes", "DELETE", ref parameters, ref ownerData);
             Assert.Equal("Writes:DELETE", parameters);
+            RestartServer();
+            COMException timedOut = Assert.Throws<COMException>(() => appServer.AS_ApplyUpdates("Writes", new byte[] { 4 }, 0, out errorCount, ref ownerData));
+            Assert.EndsWith("ingrese nuevamente", timedOut.Message);
         }
 
         [Fact]
@@ -167,6 +173,9 @@ namespace Tests
             Assert.Equal(new object[] { "SELECT 1" }, dataOut);
             Assert.Equal(1, prvec.EjecutarSQL(new object[] { "" }, out dataOut, out error));
             Assert.Equal("Sentencia SQL vacía", error);
+            RestartServer();
+            COMException timedOut = Assert.Throws<COMException>(() => prvec.EjecutarSQL(new object[] { "SELECT 1" }, out dataOut, out error));
+            Assert.EndsWith("ingrese nuevamente", timedOut.Message);
         }
 
         [Fact]
