@@ -40,8 +40,8 @@ namespace KNmPrvecBD
         /// Arguments of the last Set_Appserver call, kept so InicializaServer can rebuild the
         /// channel.
         /// </summary>
-        string g_valueA;
-        string g_valueB;
+        string g_host;
+        string g_port;
 
         /// <summary>
         /// Returns DBNull.Value instead of null so COM callers always receive a variant they can
@@ -313,7 +313,7 @@ namespace KNmPrvecBD
         /// </summary>
         void InicializaServer()
         {
-            this.Set_Appserver(g_valueA, g_valueB);
+            this.Set_Appserver(g_host, g_port);
 
             // If ProgramLogin was never called, g_data_in is null and the login is sent with a
             // null array.
@@ -323,16 +323,16 @@ namespace KNmPrvecBD
             }
         }
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = host;
+            g_port = port;
             // The previous channel is aborted, since after a dropped session Close would throw.
             if (com != null)
             {
                 ((System.ServiceModel.IClientChannel)com).Abort();
             }
-            com = new ServiceWrapper<IRemoteService>(valueA, valueB).Channel;
+            com = new ServiceWrapper<IRemoteService>(host, port).Channel;
         }
 
         /// <summary>
