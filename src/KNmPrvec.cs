@@ -492,8 +492,7 @@ namespace KNmPrvecBD
             try
             {
                 Object[] objaux = (Object[])pDataIN;
-                int intaux = com.GenerarRMT(objaux);
-                return intaux;
+                return com.GenerarRMT(objaux);
             }
             catch (System.ServiceModel.FaultException ex)
             {
@@ -558,11 +557,11 @@ namespace KNmPrvecBD
                 // in this handler. The SQL statement may execute twice if the first attempt
                 // reached the server.
                 this.InicializaServer();
-                Object[] objaux1 = (Object[])pDataIN;
-                Object[] objout2;
-                int intaux2 = com.EjecutarSQL(objaux1, out objout2, out pStError);
-                pDataOUT = objout2;
-                return intaux2;
+                Object[] objaux = (Object[])pDataIN;
+                Object[] objout;
+                int intaux = com.EjecutarSQL(objaux, out objout, out pStError);
+                pDataOUT = objout;
+                return intaux;
             }
             catch (System.TimeoutException exc)
             {
